@@ -1,0 +1,6 @@
+public enum VerificationStatus {
+  Verified,
+  Unverified_Unreachable,
+  Unverified_UntrustedComms,
+  Unverified_BadReceipt,
+}
