@@ -16,6 +16,9 @@ public static class GameScene
 		var game = Root( "Game" );
 		var iap = game.AddComponent<IAP_Manager>();
 		game.AddComponent<AlphaGame>().IAP_Managing = iap;
+		game.AddComponent<PersistenceController>();
+
+		Root( "Match" ).AddComponent<AlphaMatch>();
 
 		Root( "Menu" ).AddComponent<AlphaMenu>();
 

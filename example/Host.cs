@@ -70,9 +70,9 @@ public static class Host
 		foreach ( var component in target.GetComponentsInChildren<Component>( true ).Where( c => c.gameObject == target ) )
 		{
 			var method = component.GetType().GetMethods( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic )
-				.FirstOrDefault( m => m.Name == methodName && m.GetParameters().Length == args.Length );
+				.FirstOrDefault( m => m.Name == methodName && m.GetParameters().Count( p => !p.IsOptional ) <= args.Length && m.GetParameters().Length >= args.Length );
 			if ( method == null ) continue;
-			var values = method.GetParameters().Select( ( p, i ) => Convert( args[ i ], p.ParameterType ) ).ToArray();
+			var values = method.GetParameters().Select( ( p, i ) => i < args.Length ? Convert( args[ i ], p.ParameterType ) : p.DefaultValue ).ToArray();
 			try
 			{
 				var result = method.Invoke( component, values );

@@ -1,13 +1,44 @@
+using System;
 using UnityEngine;
 
 public class AlphaGame : SingletonBehaviour<AlphaGame> {
+
+  public enum QuitFlag {
+    MatchCompleted,
+    CorruptedMatch,
+  }
 
   public AlphaBearStoreAssets storeAssets = new AlphaBearStoreAssets();
   public IAP_Manager IAP_Managing;
   public SocialControl socialControl = new SocialControl();
   public Info Info = new Info();
+  public SocialCloudSaveController socialCloudSaveController = new SocialCloudSaveController();
+  public Raygunner Raygunner = new Raygunner();
+
+  /// <summary>
+  /// While on, match saves are not written.
+  /// </summary>
+  public bool IsHandbrakeEnabled;
+
+  public event Action<int, MatchRewardsCard.Reward, MatchRewardTier, AlphaMatchDefinition> MatchCompleted;
+
+  void Awake() {
+    PersistenceService.Init( "bears-salt" );
+  }
 
   void Start() {
     IAP_Managing.PurchaseError += ( message, productID, transactionID, isRestoring ) => PopUpDialogRequest.MessageBox( "mbPurchaseError", message );
+  }
+
+  public void CompleteMatch( int score, MatchRewardsCard.Reward reward, MatchRewardTier tier, AlphaMatchDefinition matchDef ) {
+    if( MatchCompleted != null ) {
+      MatchCompleted( score, reward, tier, matchDef );
+    }
+    QuitToMenu( QuitFlag.MatchCompleted );
+  }
+
+  public void QuitToMenu( QuitFlag flag ) {
+    Debug.Log( "Quit to menu: " + flag );
+    SingletonBehaviour<AlphaMatch>.Instance.CurrentState = AlphaMatch.State.Idle;
   }
 }

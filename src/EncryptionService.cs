@@ -4,6 +4,7 @@ using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
 using xBrainLab.Security.Cryptography;
+using HMACMD5 = xBrainLab.Security.Cryptography.HMACMD5;
 
 /// <summary>
 /// Encrypts text with Rijndael under a 16-byte key made from the salt and a base key, and returns

@@ -45,6 +45,10 @@ public class MetaGameService {
     Debug.Log( "Bought " + coins + " coins, the player has " + state.Coins );
   }
 
+  public void EnsureSavedNoCloud() {
+    PlayerPrefs.Save();
+  }
+
   private State Load() {
     return JsonMapper.ToObject<State>( StateJson );
   }

@@ -26,6 +26,7 @@ public abstract class GameTest
 		typeof( FacebookMediator ).GetField( "_instance", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, null );
 		Logs.Clear();
 		if ( !keepData ) DataPath = Path.Combine( Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString( "N" ) );
+		Directory.CreateDirectory( DataPath );
 		Application.persistentDataPath = DataPath;
 		Application.platform = platform;
 		Screen.width = 1080;
