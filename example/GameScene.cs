@@ -18,7 +18,23 @@ public static class GameScene
 		game.AddComponent<AlphaGame>().IAP_Managing = iap;
 		game.AddComponent<PersistenceController>();
 
-		Root( "Match" ).AddComponent<AlphaMatch>();
+		var match = Root( "Match" ).AddComponent<AlphaMatch>();
+		var alphaGame = game.GetComponent<AlphaGame>();
+
+		var board = Root( "Board" );
+		alphaGame.boardElements = board.AddComponent<BoardElements>();
+		Child( "Tile", board ).AddComponent<SpriteRenderer>();
+		Child( "Tile", board ).AddComponent<SpriteRenderer>();
+		var matchUI = Root( "MatchUI" );
+		Text( "MatchScore", matchUI );
+		alphaGame.menuBg = Root( "MenuBG", false ).AddComponent<MenuBG>();
+		alphaGame.menuBg.gameObject.AddComponent<Image>();
+		var curtain = Root( "Curtain" );
+		curtain.AddComponent<CanvasGroup>().alpha = 0f;
+		alphaGame.curtain = curtain.AddComponent<Curtain>();
+		var sound = Root( "Sound" );
+		sound.AddComponent<SoundManager>().EggAwarded = Child( "EggAwarded", sound ).AddComponent<AudioSource>();
+		BuildScoreScreen( match, matchUI );
 
 		Root( "Menu" ).AddComponent<AlphaMenu>();
 
@@ -31,11 +47,73 @@ public static class GameScene
 		foreach ( var root in roots ) root.SetActive( true );
 	}
 
-	static GameObject Root( string name )
+	static void BuildScoreScreen( AlphaMatch match, GameObject matchUI )
+	{
+		var screen = Root( "ScoreScreen", false );
+		match.scoreScreen = screen;
+		var panel = Child( "ScorePanel", screen );
+		var ui = screen.AddComponent<ScoreUI>();
+		ui.matchUI = matchUI;
+		ui.alphaMatch = match;
+		ui.scoreScreenGroup = panel.AddComponent<CanvasGroup>();
+		ui.line = Child( "Line", panel ).AddComponent<Image>();
+		ui.textYourScore = Text( "YourScore", panel, "Your score" );
+		ui.textLongestWord = Text( "LongestWord", panel, "Longest word" );
+		ui.textLongestWordValue = Text( "LongestWordValue", panel );
+		ui.textLetterScore = Text( "LetterScore", panel, "Letter score" );
+		ui.textLetterScoreValue = Text( "LetterScoreValue", panel );
+		var bigBears = BearRow( "BigBears", panel );
+		ui.bigBearsScoreView = bigBears.GetComponent<BearScoreBreakdownView>();
+		ui.bigBearsCanvasGroup = bigBears.GetComponent<CanvasGroupTweener>();
+		ui.firstBearScoreBreakdown = BearRow( "BearRow", Child( "BearRows", panel ) );
+		ui.textTotalScore = Text( "TotalScore", panel );
+		var ticker = Set( ui.textTotalScore.gameObject.AddComponent<ScoreTicker>(), "easing", AnimationCurve.Linear( 0f, 0f, 1f, 1f ), "duration", 1f );
+		var bar = Child( "RewardBar", panel );
+		ui.rewardBarGroup = bar.AddComponent<CanvasGroup>();
+		ui.rewardBar = Set( bar.AddComponent<RewardBarController>(), "fill", Child( "Fill", bar ).transform, "totalTicker", ticker );
+		var continueButton = Child( "Continue", panel );
+		continueButton.AddComponent<Button>();
+		ui.continueButtonGroup = continueButton.AddComponent<CanvasGroup>();
+		ui.highScoreNotifier = Child( "HighScore", panel );
+		Text( "HighScoreText", ui.highScoreNotifier, "New high score!" );
+		ui.highScoreNotifier.SetActive( false );
+
+		var prefabs = Root( "Prefabs", false );
+		ui.eggRewardScreenPrefab = RewardScreenPrefab( "EggRewardScreen", prefabs );
+		ui.competitiveRewardScreenPrefab = RewardScreenPrefab( "CompetitiveRewardScreen", prefabs );
+		ui.competitiveResponseRewardScreenPrefab = RewardScreenPrefab( "ResponseRewardScreen", prefabs );
+	}
+
+	static GameObject BearRow( string name, GameObject parent )
+	{
+		var row = Child( name, parent );
+		row.AddComponent<CanvasGroup>();
+		row.AddComponent<CanvasGroupTweener>();
+		Set( row.AddComponent<BearScoreBreakdownView>(), "nameText", Text( "Name", row ), "descriptionText", Text( "Description", row ),
+			"pointsText", Text( "Points", row ), "tint", Child( "Tint", row ).AddComponent<Image>() );
+		return row;
+	}
+
+	static GameObject RewardScreenPrefab( string name, GameObject prefabs )
+	{
+		var root = Child( name, prefabs );
+		Child( "ContinueButton", root ).AddComponent<Button>();
+		Set( root.AddComponent<RewardScreen>(), "wonText", Text( "Won", root ), "group", root.AddComponent<CanvasGroup>() );
+		return root;
+	}
+
+	static Text Text( string name, GameObject parent, string text = "" )
+	{
+		var t = Child( name, parent ).AddComponent<Text>();
+		t.text = text;
+		return t;
+	}
+
+	static GameObject Root( string name, bool active = true )
 	{
 		var o = new GameObject( name );
 		o.SetActive( false );
-		roots.Add( o );
+		if ( active ) roots.Add( o );
 		return o;
 	}
 

@@ -16,6 +16,19 @@ public static class Host
 	{
 		var words = line.Split( ' ', StringSplitOptions.RemoveEmptyEntries );
 		if ( words.Length == 0 ) return true;
+		try
+		{
+			return Run( words );
+		}
+		catch ( Exception e ) when ( e is ArgumentException || e is FormatException || e is IndexOutOfRangeException )
+		{
+			Console.WriteLine( "bad command: " + e.Message );
+			return true;
+		}
+	}
+
+	static bool Run( string[] words )
+	{
 		switch ( words[ 0 ] )
 		{
 			case "frames":

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 public class AlphaGame : SingletonBehaviour<AlphaGame> {
@@ -14,6 +15,9 @@ public class AlphaGame : SingletonBehaviour<AlphaGame> {
   public Info Info = new Info();
   public SocialCloudSaveController socialCloudSaveController = new SocialCloudSaveController();
   public Raygunner Raygunner = new Raygunner();
+  public Curtain curtain;
+  public BoardElements boardElements;
+  public MenuBG menuBg;
 
   /// <summary>
   /// While on, match saves are not written.
@@ -31,6 +35,7 @@ public class AlphaGame : SingletonBehaviour<AlphaGame> {
   }
 
   public void CompleteMatch( int score, MatchRewardsCard.Reward reward, MatchRewardTier tier, AlphaMatchDefinition matchDef ) {
+    MetaGameService.Instance.LocalLeaderboards.Record( matchDef.ID, score );
     if( MatchCompleted != null ) {
       MatchCompleted( score, reward, tier, matchDef );
     }
@@ -40,5 +45,17 @@ public class AlphaGame : SingletonBehaviour<AlphaGame> {
   public void QuitToMenu( QuitFlag flag ) {
     Debug.Log( "Quit to menu: " + flag );
     SingletonBehaviour<AlphaMatch>.Instance.CurrentState = AlphaMatch.State.Idle;
+    SingletonBehaviour<AlphaMatch>.Instance.scoreScreen.SetActive( false );
+    menuBg.RequestMenuBG();
+  }
+
+  /// <summary>
+  /// Holds the curtain down until the token is cancelled, and waits until it is fully down.
+  /// </summary>
+  public IEnumerator LowerCurtain( Curtain.Drop drop, CancellationToken token, bool raiseAfterLower ) {
+    curtain.RequestCurtainDownUntil( token, drop );
+    while( !curtain.IsCurtainFullyDown ) {
+      yield return null;
+    }
   }
 }

@@ -20,6 +20,7 @@ public class AlphaMatch : SingletonBehaviour< AlphaMatch >
 	public AlphaMatchDefinition MatchDefinition { get; private set; }
 	public MenuMode CurrentMatchMode { get; private set; }
 	public string LongestWord { get { return longestWord; } }
+	public GameObject scoreScreen;
 
 	public event Action< string, int > OnWordAccepted;
 	public event Action StartedPlaying;
@@ -28,6 +29,10 @@ public class AlphaMatch : SingletonBehaviour< AlphaMatch >
 	List< string > words = new List< string >();
 	string longestWord;
 	int letterScore;
+	Dictionary< string, int > bearContributions = new Dictionary< string, int >();
+	int bearsScore;
+	MatchRewardsCard.Reward reward;
+	MatchRewardTier rewardTier;
 
 	void Start()
 	{
@@ -44,7 +49,10 @@ public class AlphaMatch : SingletonBehaviour< AlphaMatch >
 		MatchDefinition = AlphaMatchDefinition.Find( CurrentMatchMode, matchID );
 		words = new List< string >();
 		longestWord = null;
-		letterScore = 0;
+		letterScore = bearsScore = 0;
+		bearContributions = new Dictionary< string, int >();
+		reward = null;
+		rewardTier = MatchRewardTier.None;
 		CurrentState = State.Playing;
 		Debug.Log( "Started match " + MatchDefinition.ID + " in mode " + CurrentMatchMode );
 
@@ -72,11 +80,40 @@ public class AlphaMatch : SingletonBehaviour< AlphaMatch >
 	}
 
 	/// <summary>
+	/// Records points that a bear's modifier added to the letter score.
+	/// </summary>
+	public void AddBearContribution( string modifierName, int points )
+	{
+		int earlier;
+		bearContributions.TryGetValue( modifierName, out earlier );
+		bearContributions[ modifierName ] = earlier + points;
+	}
+
+	/// <summary>
+	/// Ends play: the reward is the highest threshold the total reaches, and the score screen
+	/// takes over.
+	/// </summary>
+	public void FinishMatch( int bearsScore )
+	{
+		if ( CurrentState != State.Playing ) return;
+
+		CurrentState = State.Finishing;
+		this.bearsScore = bearsScore;
+		if ( OnPreFinishMatch != null ) OnPreFinishMatch( gameObject );
+
+		var reached = Array.FindLast( MatchDefinition.Rewards, threshold => threshold.Score <= letterScore + bearsScore );
+		reward = reached == null ? null : reached.Reward;
+		rewardTier = reached == null ? MatchRewardTier.None : reached.Tier;
+
+		StartCoroutine( scoreScreen.GetComponent< ScoreUI >().RefreshText( reward, letterScore, bearsScore, bearContributions, rewardTier ) );
+	}
+
+	/// <summary>
 	/// Completes the match; the game then goes back to the menu.
 	/// </summary>
 	public void QuitMatch()
 	{
-		SingletonBehaviour< AlphaGame >.Instance.CompleteMatch( letterScore, null, MatchRewardTier.None, MatchDefinition );
+		SingletonBehaviour< AlphaGame >.Instance.CompleteMatch( letterScore + bearsScore, reward, rewardTier, MatchDefinition );
 	}
 
 	void Convert( IPersistentStore store )
@@ -84,5 +121,6 @@ public class AlphaMatch : SingletonBehaviour< AlphaMatch >
 		store.Convert( "words", ref words );
 		store.Convert( "longestWord", ref longestWord );
 		store.Convert( "letterScore", ref letterScore );
+		store.Convert( "bears", ref bearContributions );
 	}
 }

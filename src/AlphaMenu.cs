@@ -3,6 +3,7 @@ using UnityEngine;
 public class AlphaMenu : SingletonBehaviour< AlphaMenu >
 {
 	public ScreenStack OpenScreens = new ScreenStack();
+	public UIConstants uiConstants = new UIConstants();
 
 	void Awake()
 	{

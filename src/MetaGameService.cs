@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
 
@@ -21,7 +22,10 @@ public class MetaGameService {
   public class State {
     public int Coins;
     public bool RemovedAds;
+    public Dictionary<string, int> HighScores = new Dictionary<string, int>();
   }
+
+  public LocalLeaderboards LocalLeaderboards = new LocalLeaderboards();
 
   public string StateJson {
     get { return PlayerPrefs.GetString( s_statePref, "{}" ); }
@@ -49,11 +53,11 @@ public class MetaGameService {
     PlayerPrefs.Save();
   }
 
-  private State Load() {
+  internal State Load() {
     return JsonMapper.ToObject<State>( StateJson );
   }
 
-  private void Store( State state ) {
+  internal void Store( State state ) {
     PlayerPrefs.SetString( s_statePref, JsonMapper.ToJson( state ) );
   }
 }

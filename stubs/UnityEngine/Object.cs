@@ -32,6 +32,7 @@ namespace UnityEngine
 		{
 			var map = new Dictionary<Object, Object>();
 			var clone = CloneTree( (GameObject) (Object) original, map );
+			clone.name += "(Clone)";
 			// Fields that point into the cloned tree are pointed at the clones.
 			foreach ( var pair in map )
 			{
@@ -47,7 +48,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree( GameObject original, Dictionary<Object, Object> map )
 		{
-			var clone = new GameObject( original.name + ( original.transform.parent == null ? "(Clone)" : "" ) );
+			var clone = new GameObject( original.name );
 			clone.SetActiveQuiet( original.activeSelf );
 			map[ original ] = clone;
 			var from = (RectTransform) original.transform;

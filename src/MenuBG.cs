@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MenuBG : MonoBehaviour
+{
+	public void RequestMenuBG()
+	{
+		gameObject.SetActive( true );
+	}
+}

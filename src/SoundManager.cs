@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SoundManager : SingletonBehaviour< SoundManager >
+{
+	public AudioSource EggAwarded;
+}
