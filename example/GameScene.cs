@@ -35,6 +35,7 @@ public static class GameScene
 		var sound = Root( "Sound" );
 		sound.AddComponent<SoundManager>().EggAwarded = Child( "EggAwarded", sound ).AddComponent<AudioSource>();
 		BuildScoreScreen( match, matchUI );
+		BuildWidgets();
 
 		Root( "Menu" ).AddComponent<AlphaMenu>();
 
@@ -82,6 +83,64 @@ public static class GameScene
 		ui.eggRewardScreenPrefab = RewardScreenPrefab( "EggRewardScreen", prefabs );
 		ui.competitiveRewardScreenPrefab = RewardScreenPrefab( "CompetitiveRewardScreen", prefabs );
 		ui.competitiveResponseRewardScreenPrefab = RewardScreenPrefab( "ResponseRewardScreen", prefabs );
+	}
+
+	static void BuildWidgets()
+	{
+		ScrollList( "List", true );
+		ScrollList( "AList", false );
+
+		var padded = Root( "PaddedList" );
+		( (RectTransform) padded.transform ).sizeDelta = new Vector2( 800f, 100f );
+		var row = Child( "Row", padded );
+		( (RectTransform) row.transform ).sizeDelta = new Vector2( 500f, 100f );
+		Set( padded.AddComponent<ScrollPadder>(), "layoutToPad", row.AddComponent<LayoutGroup>(), "spaceToFill", padded.transform );
+
+		var panel = Root( "Panel" );
+		( (RectTransform) panel.transform ).offsetMin = new Vector2( 40f, 0f );
+		Set( panel.AddComponent<Pillarboxer>(), "zeroLeftOnWide", panel.transform );
+
+		var badge = Root( "StoreBadge" );
+		badge.AddComponent<Image>().sprite = new Sprite() { name = "badge-default" };
+		Set( badge.AddComponent<PlatformDependentImage>(), "androidSprite", new Sprite() { name = "badge-android" } );
+
+		var faded = Root( "FadedGroup" );
+		faded.AddComponent<SetAlphaChildren>().alpha = 0.5f;
+		Text( "Caption", faded, "Bears" );
+		Child( "Icon", faded ).AddComponent<Image>();
+		Child( "Shadow", faded ).AddComponent<SpriteRenderer>();
+		Text( "Kept", faded, "Opaque" ).gameObject.AddComponent<DontSetAlpha>();
+		var sorted = Root( "SortedGroup" );
+		sorted.AddComponent<IsometricSorter>();
+		sorted.AddComponent<SetAlphaChildren>().alpha = 0.25f;
+		Child( "BearSprite", sorted ).AddComponent<SpriteRenderer>();
+		Child( "HatSprite", sorted ).AddComponent<SpriteRenderer>().gameObject.AddComponent<DontSetAlpha>();
+
+		var bear = Root( "Bear" );
+		bear.AddComponent<Animator>();
+		bear.AddComponent<BearAnimationMediator>();
+		bear.AddComponent<AlphaBear>().phoneBone = Child( "PhoneBone", bear ).transform;
+		var phone = Root( "Phone" );
+		phone.AddComponent<Animator>();
+		phone.AddComponent<SelfiePhoneAnimatorMediator>();
+
+		var console = Root( "Console" );
+		console.AddComponent<CUDLR.Server>();
+		Child( "ServerInfo", console ).AddComponent<ServerInfo>();
+	}
+
+	/// <summary>Four notches and an end piece that is not a notch, wider than the view.</summary>
+	static void ScrollList( string name, bool unityScrollRect )
+	{
+		var list = Root( name );
+		( (RectTransform) list.transform ).sizeDelta = new Vector2( 400f, 200f );
+		var content = (RectTransform) Child( "Content", list ).transform;
+		content.sizeDelta = new Vector2( 1600f, 200f );
+		for ( int i = 0; i < 4; i++ ) Child( "Notch" + i, content.gameObject ).AddComponent<Image>();
+		Child( "End", content.gameObject );
+		if ( unityScrollRect ) list.AddComponent<ScrollRect>().content = content;
+		else list.AddComponent<AScrollRect>().content = content;
+		list.AddComponent<ScrollSnap>().CurrentNotchIndexChanged += ( index ) => Debug.Log( name + " notch " + index );
 	}
 
 	static GameObject BearRow( string name, GameObject parent )

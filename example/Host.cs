@@ -148,6 +148,7 @@ public static class Host
 			case CanvasGroup g: return "alpha=" + g.alpha.ToString( "0.##" );
 			case LayoutGroup l: return "padding=" + l.padding;
 			case Button b: return "interactable=" + b.interactable;
+			case ScrollRect s: return "position=" + s.horizontalNormalizedPosition.ToString( "0.###" );
 			case AudioSource a: return a.isPlaying ? "playing" : null;
 			case Animator a: return "animator=" + string.Join( ",", a.parameters.Select( p => p.Key + ":" + p.Value ) );
 			default: return null;

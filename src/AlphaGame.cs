@@ -25,6 +25,9 @@ public class AlphaGame : SingletonBehaviour<AlphaGame> {
   public bool IsHandbrakeEnabled;
 
   public event Action<int, MatchRewardsCard.Reward, MatchRewardTier, AlphaMatchDefinition> MatchCompleted;
+  public event Action ResolutionChanged;
+
+  int screenWidth, screenHeight;
 
   void Awake() {
     PersistenceService.Init( "bears-salt" );
@@ -32,6 +35,16 @@ public class AlphaGame : SingletonBehaviour<AlphaGame> {
 
   void Start() {
     IAP_Managing.PurchaseError += ( message, productID, transactionID, isRestoring ) => PopUpDialogRequest.MessageBox( "mbPurchaseError", message );
+  }
+
+  void Update() {
+    if( Screen.width != screenWidth || Screen.height != screenHeight ) {
+      screenWidth = Screen.width;
+      screenHeight = Screen.height;
+      if( ResolutionChanged != null ) {
+        ResolutionChanged();
+      }
+    }
   }
 
   public void CompleteMatch( int score, MatchRewardsCard.Reward reward, MatchRewardTier tier, AlphaMatchDefinition matchDef ) {
