@@ -41,7 +41,7 @@ public abstract class GameTest
 		for ( int i = 0; i < 3000 && !done(); i++ )
 		{
 			Engine.Frame();
-			Thread.Sleep( 2 );
+			Thread.Sleep( 10 );
 		}
 		Assert.True( done() );
 	}

@@ -63,6 +63,7 @@ public class SaveTests : GameTest
 	[Theory]
 	[InlineData( "5p,{\"longestWord\":\"kodiak\"}" )]
 	[InlineData( "{\"longestWord\":\"kodiak\"}" )]
+	[InlineData( "0p{\"longestWord\":\"kodiak\"}" )]
 	public void BoardFileIsReadOnceBeforePrefs( string save )
 	{
 		Start();

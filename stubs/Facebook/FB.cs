@@ -25,7 +25,7 @@ namespace Facebook.Unity
 		public string RawResult { get; set; }
 	}
 
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET }
 
 	public class AccessToken
 	{

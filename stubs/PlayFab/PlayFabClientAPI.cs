@@ -88,7 +88,7 @@ namespace PlayFab
 
 		public static void GetCloudScriptUrl( GetCloudScriptUrlRequest request, Action<GetCloudScriptUrlResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null )
 		{
-			Answer( () => new GetCloudScriptUrlResult() { Url = "http://127.0.0.1/cloudscript" }, resultCallback, errorCallback );
+			Answer( () => new GetCloudScriptUrlResult(), resultCallback, errorCallback );
 		}
 
 		public static void RunCloudScript( RunCloudScriptRequest request, Action<RunCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null )
@@ -96,7 +96,7 @@ namespace PlayFab
 			Answer( () =>
 			{
 				if ( !cloudScripts.TryGetValue( request.ActionId, out var function ) ) throw new PlayFabException( PlayFabErrorCode.CloudScriptNotFound, "No cloud script named " + request.ActionId );
-				return new RunCloudScriptResult() { ActionId = request.ActionId, Results = JToken.FromObject( function( request.Params as Dictionary<string, string> ) ) };
+				return new RunCloudScriptResult() { Results = JToken.FromObject( function( request.Params as Dictionary<string, string> ) ) };
 			}, resultCallback, errorCallback );
 		}
 
@@ -149,7 +149,6 @@ namespace PlayFab.ClientModels
 
 	public class GetCloudScriptUrlResult
 	{
-		public string Url;
 	}
 
 	public class RunCloudScriptRequest
@@ -160,7 +159,6 @@ namespace PlayFab.ClientModels
 
 	public class RunCloudScriptResult
 	{
-		public string ActionId;
 		public object Results;
 	}
 

@@ -225,11 +225,7 @@ namespace UnityEngine
 		internal Transform parentTransform;
 		internal readonly List<Transform> children = new List<Transform>();
 
-		public Transform parent
-		{
-			get { return parentTransform; }
-			set { SetParent( value, true ); }
-		}
+		public Transform parent { get { return parentTransform; } }
 
 		public void SetParent( Transform newParent ) { SetParent( newParent, true ); }
 

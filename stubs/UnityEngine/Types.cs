@@ -42,8 +42,6 @@ namespace UnityEngine
 		{
 			return new Color( x.r + ( y.r - x.r ) * t, x.g + ( y.g - x.g ) * t, x.b + ( y.b - x.b ) * t, x.a + ( y.a - x.a ) * t );
 		}
-
-		public override string ToString() { return string.Format( "RGBA({0:0.##}, {1:0.##}, {2:0.##}, {3:0.##})", r, g, b, a ); }
 	}
 
 	public struct Rect
@@ -108,7 +106,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform { OSXPlayer, WindowsPlayer, LinuxPlayer, IPhonePlayer, Android, WebGLPlayer }
+	public enum RuntimePlatform { LinuxPlayer, IPhonePlayer, Android, WebGLPlayer }
 
 	public static class Application
 	{
