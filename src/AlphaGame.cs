@@ -58,7 +58,13 @@ public class AlphaGame : SingletonBehaviour<AlphaGame> {
   public void QuitToMenu( QuitFlag flag ) {
     Debug.Log( "Quit to menu: " + flag );
     SingletonBehaviour<AlphaMatch>.Instance.CurrentState = AlphaMatch.State.Idle;
-    SingletonBehaviour<AlphaMatch>.Instance.scoreScreen.SetActive( false );
+    var scoreUI = SingletonBehaviour<AlphaMatch>.Instance.scoreScreen.GetComponent<ScoreUI>();
+    if( scoreUI.rewardScreenRoot != null ) {
+      Destroy( scoreUI.rewardScreenRoot );
+    }
+    scoreUI.scoreScreenGroup.gameObject.SetActive( true );
+    scoreUI.highScoreNotifier.SetActive( false );
+    scoreUI.gameObject.SetActive( false );
     menuBg.RequestMenuBG();
   }
 

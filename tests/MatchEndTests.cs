@@ -87,5 +87,8 @@ public class MatchEndTests : GameTest
 
 		Host.Run( "call " + screen + "(Clone) OnContinue" );
 		Assert.Equal( AlphaMatch.State.Idle, AlphaMatch.Instance.CurrentState );
+		Finish( "Offline", 10, 0 );
+		Assert.True( Shown( "ScorePanel" ) );
+		Assert.True( Get<ScoreUI>( "ScoreScreen" ).rewardScreenRoot == null );
 	}
 }
