@@ -62,6 +62,14 @@ public class AlphaGame : SingletonBehaviour<AlphaGame> {
     if( scoreUI.rewardScreenRoot != null ) {
       Destroy( scoreUI.rewardScreenRoot );
     }
+    var rows = scoreUI.firstBearScoreBreakdown.transform.parent;
+    for( int i = 0; i < rows.childCount; i++ ) {
+      if( rows.GetChild( i ).name == scoreUI.firstBearScoreBreakdown.name + "(Clone)" ) {
+        Destroy( rows.GetChild( i ).gameObject );
+      }
+    }
+    scoreUI.firstBearScoreBreakdown.SetActive( true );
+    scoreUI.rewardBarGroup.gameObject.SetActive( true );
     scoreUI.scoreScreenGroup.gameObject.SetActive( true );
     scoreUI.highScoreNotifier.SetActive( false );
     scoreUI.gameObject.SetActive( false );

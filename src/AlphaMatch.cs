@@ -56,6 +56,13 @@ public class AlphaMatch : SingletonBehaviour< AlphaMatch >
 		CurrentState = State.Playing;
 		Debug.Log( "Started match " + MatchDefinition.ID + " in mode " + CurrentMatchMode );
 
+		// The last match end hid the board and the match UI behind the menu background.
+		var game = SingletonBehaviour< AlphaGame >.Instance;
+		for ( int i = 0; i < game.boardElements.transform.childCount; i++ )
+			game.boardElements.transform.GetChild( i ).gameObject.SetActive( true );
+		scoreScreen.GetComponent< ScoreUI >().matchUI.SetActive( true );
+		game.menuBg.gameObject.SetActive( false );
+
 		bool hasBoardFile = File.Exists( Path.Combine( Application.persistentDataPath, "board.abd" ) );
 		if ( hasBoardFile || PersistenceService.Instance.IsSaveGameAvailableForCurrentMatch )
 		{

@@ -8,15 +8,12 @@ public class MatchEndTests : GameTest
 
 	static bool Shown( string objectName ) { return Host.Find( objectName ).activeInHierarchy; }
 
-	static void Finish( string start, int letterScore, int bearsScore, bool bears = false )
+	static void Finish( string start, int letterScore, int bearsScore, params string[] bears )
 	{
 		Host.Run( "call Match StartMatch " + start );
+		Assert.True( Shown( "Tile" ) && Shown( "MatchUI" ) && !Shown( "MenuBG" ) );
 		Host.Run( "call Match AcceptWord grizzly " + letterScore );
-		if ( bears )
-		{
-			Host.Run( "call Match AddBearContribution polar 20" );
-			Host.Run( "call Match AddBearContribution panda 10" );
-		}
+		foreach ( var bear in bears ) Host.Run( "call Match AddBearContribution " + bear );
 		Host.Run( "call Match FinishMatch " + bearsScore );
 		Host.Frames( 400 );
 	}
@@ -25,7 +22,7 @@ public class MatchEndTests : GameTest
 	public void ScoreScreenShowsRowsBarAndHighScore()
 	{
 		Start();
-		Finish( "Chapter", 120, 15, bears: true );
+		Finish( "Chapter", 120, 15, "polar 20", "panda 10" );
 		Assert.Equal( 0f, Get<CanvasGroup>( "Curtain" ).alpha );
 		Assert.False( Shown( "Tile" ) || Shown( "MatchUI" ) );
 		Assert.True( Shown( "MenuBG" ) );
@@ -44,9 +41,20 @@ public class MatchEndTests : GameTest
 		Host.Run( "call ScoreScreen OnContinue" );
 		Host.Frames( 60 );
 		Host.Run( "call EggRewardScreen(Clone) OnContinue" );
-		Finish( "Chapter", 60, 0 );
-		Assert.False( Shown( "HighScore" ) );
+		Finish( "Offline", 60, 0 );
+		Assert.Equal( 1, rows.childCount );
 		Assert.False( Shown( "BearRow" ) );
+
+		// A later match lays out only its own bears, and its bar and continue button come back.
+		Host.Run( "call ScoreScreen OnContinue" );
+		Finish( "Chapter", 30, 0, "polar 7" );
+		Assert.False( Shown( "HighScore" ) );
+		Assert.Equal( 1, rows.childCount );
+		Assert.True( Shown( "BearRow" ) );
+		Assert.Equal( "7pts", rows.GetChild( 0 ).GetComponentsInChildren<Text>()[ 2 ].text );
+		Assert.True( Shown( "RewardBar" ) );
+		Assert.True( Get<Button>( "Continue" ).interactable );
+		Assert.Equal( 1f, Get<CanvasGroup>( "Continue" ).alpha );
 	}
 
 	[Fact]
