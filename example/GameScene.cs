@@ -102,7 +102,8 @@ public static class GameScene
 
 		var badge = Root( "StoreBadge" );
 		badge.AddComponent<Image>().sprite = new Sprite() { name = "badge-default" };
-		Set( badge.AddComponent<PlatformDependentImage>(), "androidSprite", new Sprite() { name = "badge-android" } );
+		Set( badge.AddComponent<PlatformDependentImage>(), "androidSprite", new Sprite() { name = "badge-android" },
+			"iOSSprite", new Sprite() { name = "badge-ios" }, "webSprite", new Sprite() { name = "badge-web" } );
 
 		var faded = Root( "FadedGroup" );
 		faded.AddComponent<SetAlphaChildren>().alpha = 0.5f;

@@ -89,7 +89,7 @@ public class PersistenceService
 	{
 		foreach (MenuMode mode in Enum.GetValues(typeof(MenuMode)))
 		{
-			if (mode != MenuMode.Invalid)
+			if (mode != MenuMode.None && mode != MenuMode.Invalid)
 			{
 				PlayerPrefs.DeleteKey(GetPrefKeyForMenuMode(mode));
 			}

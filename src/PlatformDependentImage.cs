@@ -38,18 +38,26 @@ class PlatformDependentImage : MonoBehaviour
 		if (targetImage == null && targetSpriteRenderer == null)
 			return;
 
-		// Only androidSprite is applied, and an Image wins over a SpriteRenderer. With no
-		// androidSprite the current sprite stays.
-		if (!androidSprite)
+		// The running platform's sprite is applied, and an Image wins over a SpriteRenderer. With
+		// no sprite for the platform the current sprite stays.
+		Sprite platformSprite = otherSprite;
+		if (Application.platform == RuntimePlatform.IPhonePlayer)
+			platformSprite = iOSSprite;
+		else if (Application.platform == RuntimePlatform.Android)
+			platformSprite = androidSprite;
+		else if (Application.platform == RuntimePlatform.WebGLPlayer)
+			platformSprite = webSprite;
+
+		if (!platformSprite)
 			return;
 
 		if (targetImage)
 		{
-			targetImage.sprite = androidSprite;
+			targetImage.sprite = platformSprite;
 		}
 		else
 		{
-			targetSpriteRenderer.sprite = androidSprite;
+			targetSpriteRenderer.sprite = platformSprite;
 		}
 	}
 }

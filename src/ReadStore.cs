@@ -27,8 +27,8 @@ class ReadStore : IPersistentStore
 	{
 		if (m_store.ContainsKey(key))
 		{
-			// Reverses WriteStore's quote swap. Any apostrophe inside a value also becomes a
-			// double quote.
+			// Reverses WriteStore's quote swap. WriteStore escaped the apostrophes of the value's
+			// own strings, so only its swapped quotes change.
 			data = JsonMapper.ToObject<T>(m_store[key].Replace("'", "\""));
 		}
 	}

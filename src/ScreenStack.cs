@@ -78,7 +78,7 @@ public class ScreenStack
 
 	void RemoveEntryNamed( string screenNameToRemove )
 	{
-		for ( int i = 0; i < stack.Count; i++ )
+		for ( int i = stack.Count - 1; i >= 0; i-- )
 			if ( stack[ i ].Name == screenNameToRemove ) stack.RemoveAt( i );
 	}
 }

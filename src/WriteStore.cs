@@ -12,8 +12,9 @@ class WriteStore : IPersistentStore
 	public void Convert<T>(string key, ref T data)
 	{
 		// Nested JSON has its double quotes swapped for single quotes so it fits as one string
-		// value; ReadStore swaps them back.
-		store[key] = JsonMapper.ToJson(data).Replace("\"", "'");
+		// value; ReadStore swaps them back. Apostrophes in its strings are escaped first so they
+		// are not swapped too.
+		store[key] = JsonMapper.ToJson(data).Replace("'", "\\u0027").Replace("\"", "'");
 	}
 
 	public void Convert(string key, ref int value)

@@ -53,11 +53,11 @@ public class SaveTests : GameTest
 	public void SavedMatchResumesInANewRun()
 	{
 		Start();
-		Play( "Chapter", "cat", "grizzly" );
+		Play( "Chapter", "cat", "grizzly", "o'clock" );
 		Start( keepData: true );
 		Play( "Chapter" );
 		Assert.Equal( "grizzly", Match.LongestWord );
-		Assert.Contains( "Resumed cat grizzly for 10 points", Logs );
+		Assert.Contains( "Resumed cat grizzly o'clock for 17 points", Logs );
 	}
 
 	[Theory]

@@ -73,10 +73,16 @@ public class WidgetTests : GameTest
 	}
 
 	[Fact]
-	public void PlatformImageShowsAndroidSpriteWhereItHasOne()
+	public void PlatformImageShowsThePlatformsSpriteWhereItHasOne()
 	{
-		Start();
+		Start( RuntimePlatform.IPhonePlayer );
+		Assert.Equal( "badge-ios", Get<Image>( "StoreBadge" ).sprite.name );
+		Start( RuntimePlatform.Android );
 		Assert.Equal( "badge-android", Get<Image>( "StoreBadge" ).sprite.name );
+		Start( RuntimePlatform.WebGLPlayer );
+		Assert.Equal( "badge-web", Get<Image>( "StoreBadge" ).sprite.name );
+		Start();
+		Assert.Equal( "badge-default", Get<Image>( "StoreBadge" ).sprite.name );
 		var plain = new GameObject( "Plain" );
 		var sprite = new Sprite();
 		plain.AddComponent<Image>().sprite = sprite;
