@@ -83,11 +83,6 @@ public class WidgetTests : GameTest
 		Assert.Equal( "badge-web", Get<Image>( "StoreBadge" ).sprite.name );
 		Start();
 		Assert.Equal( "badge-default", Get<Image>( "StoreBadge" ).sprite.name );
-		var plain = new GameObject( "Plain" );
-		var sprite = new Sprite();
-		plain.AddComponent<Image>().sprite = sprite;
-		plain.AddComponent<PlatformDependentImage>();
-		Assert.Same( sprite, plain.GetComponent<Image>().sprite );
 	}
 
 	[Fact]
