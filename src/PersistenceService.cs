@@ -53,8 +53,7 @@ public class PersistenceService
 
 	private PersistenceService(string key)
 	{
-		string definedSaveGameFile = Application.persistentDataPath;
-		gameSaveFilePath = Path.Combine(definedSaveGameFile, "board.abd");
+		gameSaveFilePath = Path.Combine(Application.persistentDataPath, "board.abd");
 		encrypter = new EncryptionService(key);
 	}
 
@@ -120,9 +119,7 @@ public class PersistenceService
 		string encryptedString = encrypter.Encrypt(gameString);
 		string securityString = saveSecurity == Security.Encrypted ? "e" : "p";
 		// Format is version, flag, comma, hex, for example "5e,3A9F...".
-		string saveString = s_saveVersion.ToString() + securityString + "," + encryptedString;
-
-		return saveString;
+		return s_saveVersion.ToString() + securityString + "," + encryptedString;
 	}
 
 	private string OpenGameString(string versionedSave)
@@ -139,8 +136,7 @@ public class PersistenceService
 		string goodPartOfString = saveVersion == -1 ? versionedSave : versionedSave.Substring(encryptionFlagExtra);
 
 		bool isEncrypted = saveVersion == 1 || (saveVersion >= 2 && versionedSave[flagCharIndex] == 'e');
-		string gameString = isEncrypted ? encrypter.Decrypt(goodPartOfString) : goodPartOfString;
-		return gameString;
+		return isEncrypted ? encrypter.Decrypt(goodPartOfString) : goodPartOfString;
 	}
 
 	string CreateGameString()
@@ -151,8 +147,7 @@ public class PersistenceService
 			SaveGame(writer);
 		}
 
-		string gameString = writer.WriteToString();
-		return gameString;
+		return writer.WriteToString();
 	}
 
 	void WriteSaveGame(string gameString)
@@ -185,9 +180,7 @@ public class PersistenceService
 		}
 		else
 		{
-			string gameString = PlayerPrefs.GetString(CurrentPrefKey);
-
-			return OpenGameString(gameString);
+			return OpenGameString(PlayerPrefs.GetString(CurrentPrefKey));
 		}
 
 	}

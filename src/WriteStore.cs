@@ -39,7 +39,6 @@ class WriteStore : IPersistentStore
 
 	public string WriteToString()
 	{
-		string json = JsonMapper.ToJson(store);
-		return json;
+		return JsonMapper.ToJson(store);
 	}
 }
