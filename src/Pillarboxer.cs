@@ -35,7 +35,7 @@ class Pillarboxer : MonoBehaviour
 
 	void OnResChange()
 	{
-		float aspect = (float)Screen.width / (float)Screen.height;
+		float aspect = (float)Screen.width / Screen.height;
 		// Width over height. 1080x1920 gives 0.5625, below 0.7, so the offset is kept; 1536x2048
 		// gives 0.75, so it is zeroed.
 		bool isNarrow = aspect < wideAspectRatio;

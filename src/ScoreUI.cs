@@ -49,8 +49,8 @@ public class ScoreUI : MonoBehaviour
 
 		var totalScore = letterScore + bearsScore;
 
-		var mode = SingletonBehaviour< AlphaMatch >.Instance.MatchDefinition.ID;
-		isHighScore = MetaGameService.Instance.LocalLeaderboards.IsHighScore( mode, totalScore );
+		var matchID = SingletonBehaviour< AlphaMatch >.Instance.MatchDefinition.ID;
+		isHighScore = MetaGameService.Instance.LocalLeaderboards.IsHighScore( matchID, totalScore );
 
 		// The curtain stays down until this token is cancelled, so the board is hidden and the UI
 		// swapped while nothing is visible.
@@ -121,7 +121,7 @@ public class ScoreUI : MonoBehaviour
 			}
 		}
 
-		textLetterScoreValue.text = letterScore.ToString( "n0" ) + "";
+		textLetterScoreValue.text = letterScore.ToString( "n0" );
 
 		var bigBearsColor = SingletonBehaviour<AlphaMenu>.Instance.uiConstants.bigBearScoreColor;
 		bigBearsScoreView.Set( "Big Bears", "Bigger bears = more pts", bigBearsColor, bearsScore );
@@ -132,7 +132,7 @@ public class ScoreUI : MonoBehaviour
 		// The From tween with a relative colour of alpha -1 starts one full unit of alpha below
 		// the current colour and fades back to it.
 		HOTween.From( line, 1f * speed, "color", new Color( 0f, 0f, 0f, -1f ), true, EaseType.Linear, delay );
-		HOTween.From( textYourScore.GetComponent< Text >(), 1f * speed, "color", new Color( 0f, 0f, 0f, -1f ), true, EaseType.Linear, delay );
+		HOTween.From( textYourScore, 1f * speed, "color", new Color( 0f, 0f, 0f, -1f ), true, EaseType.Linear, delay );
 		delay += 1f * speed;
 
 		HOTween.From( textLongestWord, 1f * speed, "color", new Color( 0f, 0f, 0f, -1f ), true, EaseType.Linear, delay );
