@@ -156,7 +156,7 @@ class EncryptionService
 		byte[] randomBytes = new byte[8];
 		RandomNumberGenerator.Create().GetBytes(randomBytes);
 		// Clearing the sign bit keeps the number non-negative, so the string has no minus sign.
-		long num = BitConverter.ToInt64(randomBytes, 0) & long.MaxValue;
-		return num.ToString();
+		long randomNumber = BitConverter.ToInt64(randomBytes, 0) & long.MaxValue;
+		return randomNumber.ToString();
 	}
 }
